@@ -281,17 +281,18 @@ namespace TransParentHotPictureBox
                     {
                         // A row starts in the matching state, so a run can open at pixel 0.
                         match = true;
-                        for (i = 0; i < Width; i++)
+                        for (i = 0; i <= Width; i++)
                         {
                             // GetPixel is called once for every pixel, so the cost grows with
                             // width times height. This scan runs again on every Image assignment,
                             // including the hover and press swaps.
-                            color = Picture.GetPixel(i, j);
+                            // One step past the row's end stands in for the key colour, so a run
+                            // that reaches the end closes there with its last pixel.
+                            color = (i < Width) ? Picture.GetPixel(i, j) : TransparentColor;
 
                             bool t = MatchColor(color, TransparentColor);
-                            // A run closes either at the first matching pixel or at the end of the
-                            // row.
-                            if (t || i == Width - 1)
+                            // A run closes at the first matching pixel.
+                            if (t)
                             {
                                 if (!match)
                                 {

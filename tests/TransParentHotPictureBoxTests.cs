@@ -59,6 +59,9 @@ namespace TransParentHotPictureBox.Tests
             Assert.False(box.Region.IsVisible(8, 4));
             Assert.True(box.Region.IsVisible(2, 3));
             Assert.True(box.Region.IsVisible(4, 3));
+            // The last pixel of a row that reaches the end, and a run made of the last pixel alone.
+            Assert.True(box.Region.IsVisible(9, 0));
+            Assert.True(box.Region.IsVisible(9, 4));
 
             box.TransParentColor = Color.Red;
 
