@@ -149,10 +149,12 @@ namespace TransParentHotPictureBox
                     if (value != null)
                     {
                          this.Region = this.RefreshTransparentBmpRgn((Bitmap)value, m_TransParentColor);
-                         // Only the first non-null image becomes the resting picture in
-                         // m_ThisImage. The later hover, press and disabled swaps also go through
-                         // this setter, but they must not replace it.
-                         if (!Initialized)
+                         // The first non-null image, and any later one other than the hot,
+                         // pressed and disabled pictures, becomes the resting picture in
+                         // m_ThisImage. The hover, press and disabled swaps also go through this
+                         // setter, but they must not replace it.
+                         if (!Initialized || (value != m_HotImage && value != m_MouseDownImage
+                             && value != m_DisabledImage))
                          {
                              m_ThisImage = base.Image;
                              Initialized = true;

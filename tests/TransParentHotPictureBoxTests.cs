@@ -98,6 +98,13 @@ namespace TransParentHotPictureBox.Tests
             Assert.Same(disabled, box.Image);
             box.Enabled = true;
             Assert.Same(rest, box.Image);
+
+            // A picture assigned later becomes the resting picture.
+            Bitmap other = Filled(Color.Yellow);
+            box.Image = other;
+            box.PointerEnter();
+            box.PointerLeave();
+            Assert.Same(other, box.Image);
         }
 
         [Fact]
