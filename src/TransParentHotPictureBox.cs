@@ -339,7 +339,8 @@ namespace TransParentHotPictureBox
             }
             else
             {
-                this.Image = this.DisabledImage;
+                // With neither a disabled nor a pressed picture, the resting picture stays.
+                this.Image = this.DisabledImage ?? m_ThisImage;
             }
         }
         protected override void OnMouseEnter(EventArgs e)

@@ -189,6 +189,9 @@ namespace TransParentHotPictureBox.Tests
             box.HotImage = hot;
             box.PointerDown();
             Assert.Same(hot, box.Image);
+            box.Enabled = false;
+            Assert.Same(rest, box.Image);
+            box.Enabled = true;
 
             box.MouseDownImage = down;
             box.Enabled = false;
