@@ -262,12 +262,17 @@ namespace TransParentHotPictureBox
         /// Builds the control outline from one-pixel-high rectangles, one for each horizontal run
         /// of pixels that do not match the key colour. For example, if pixels 2 to 5 of row 7
         /// differ from the key and pixel 6 matches, the rectangle is X=2, Y=7, width 4. If the
-        /// picture is null, or reading it throws, the current Region is returned unchanged.
+        /// picture is null, or reading it throws, the current Region is returned unchanged. With no
+        /// key colour set, null is returned, so nothing is carved.
         /// </summary>
         private Region RefreshTransparentBmpRgn(Bitmap Picture, Color TransparentColor)
         {
             try
             {
+                if (TransparentColor.IsEmpty)
+                {
+                    return null;
+                }
                 if (Picture != null)
                 {
                     int Width = Picture.Width;

@@ -51,6 +51,9 @@ namespace TransParentHotPictureBox.Tests
             bmp.SetPixel(3, 3, Color.White);
             bmp.SetPixel(8, 4, Color.White);
             TransParentHotPictureBox box = new TransParentHotPictureBox();
+            // With no key colour set, nothing is carved, black included.
+            box.Image = Filled(Color.Black);
+            Assert.Null(box.Region);
             box.TransParentColor = Color.White;
 
             box.Image = bmp;
