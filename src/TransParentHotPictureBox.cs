@@ -80,10 +80,12 @@ namespace TransParentHotPictureBox
             }
             set
             {
-                // The event is raised only when the value actually changes.
+                // The event is raised only when the value actually changes. The outline is rebuilt
+                // at once, so turning carving off shows the whole control.
                 if (m_IsCarve != value)
                 {
                     m_IsCarve = value;
+                    this.RefreshRegion();
                     this.OnCarveChanged(EventArgs.Empty);
                 }
             }
@@ -262,14 +264,14 @@ namespace TransParentHotPictureBox
         /// Builds the control outline from one-pixel-high rectangles, one for each horizontal run
         /// of pixels that do not match the key colour. For example, if pixels 2 to 5 of row 7
         /// differ from the key and pixel 6 matches, the rectangle is X=2, Y=7, width 4. If the
-        /// picture is null, or reading it throws, the current Region is returned unchanged. With no
-        /// key colour set, null is returned, so nothing is carved.
+        /// picture is null, or reading it throws, the current Region is returned unchanged. With
+        /// IsCarve off or no key colour set, null is returned, so nothing is carved.
         /// </summary>
         private Region RefreshTransparentBmpRgn(Bitmap Picture, Color TransparentColor)
         {
             try
             {
-                if (TransparentColor.IsEmpty)
+                if (!m_IsCarve || TransparentColor.IsEmpty)
                 {
                     return null;
                 }

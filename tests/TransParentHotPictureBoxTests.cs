@@ -130,12 +130,15 @@ namespace TransParentHotPictureBox.Tests
         public void CarveChangedIsRaisedOnlyWhenIsCarveChanges()
         {
             TransParentHotPictureBox box = new TransParentHotPictureBox();
+            box.TransParentColor = Color.White;
+            box.Image = Filled(Color.Red);
             int raised = 0;
             box.CarveChanged += (sender, e) => raised++;
 
             box.IsCarve = true;
             Assert.Equal(0, raised);
             box.IsCarve = false;
+            Assert.Null(box.Region);
             box.IsCarve = false;
             Assert.Equal(1, raised);
         }
