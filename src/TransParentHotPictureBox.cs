@@ -52,7 +52,7 @@ namespace TransParentHotPictureBox
         {
             InitializeComponent();
             this.DoubleBuffered = true;
-            m_tip = new ToolTip();
+            m_tip = new ToolTip(this.components);
         }
 
         private bool Initialized = false;
