@@ -299,9 +299,9 @@ namespace TransParentHotPictureBox
                             // that reaches the end closes there with its last pixel.
                             color = (i < Width) ? Picture.GetPixel(i, j) : TransparentColor;
 
-                            bool t = MatchColor(color, TransparentColor);
+                            bool curMatch = MatchColor(color, TransparentColor);
                             // A run closes at the first matching pixel.
-                            if (t)
+                            if (curMatch)
                             {
                                 if (!match)
                                 {
@@ -319,7 +319,7 @@ namespace TransParentHotPictureBox
                             }
                             // Keeping the previous pixel's result is what finds where each run
                             // starts and stops.
-                            match = t;
+                            match = curMatch;
                         }
                     }
                     return tempRgn;
