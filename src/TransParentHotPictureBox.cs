@@ -246,12 +246,9 @@ namespace TransParentHotPictureBox
         {
             try
             {
-                int varR = 0;
-                int varG = 0;
-                int varB = 0;
-                varR = Math.Abs(curColor.R - TransParentColor.R);
-                varG = Math.Abs(curColor.G - TransParentColor.G);
-                varB = Math.Abs(curColor.B - TransParentColor.B);
+                int varR = Math.Abs(curColor.R - TransParentColor.R);
+                int varG = Math.Abs(curColor.G - TransParentColor.G);
+                int varB = Math.Abs(curColor.B - TransParentColor.B);
                 return ((varR <= m_RColorDifference) && (varG <= m_GColorDifference) && (varB <= m_BColorDifferencre));
             }
             catch (Exception ex)
