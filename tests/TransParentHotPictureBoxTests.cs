@@ -43,7 +43,7 @@ namespace TransParentHotPictureBox.Tests
         }
         #endregion
 
-        #region Jobs
+        #region Features
         [Fact]
         public void ImageCarvesRegionByKeyColour()
         {
@@ -144,7 +144,7 @@ namespace TransParentHotPictureBox.Tests
         }
         #endregion
 
-        #region Rules
+        #region Fallbacks and tolerance
         [Fact]
         public void ToleranceIsPerChannelInclusiveAndIgnoresAlpha()
         {
